@@ -1,0 +1,6 @@
+namespace gc_commons.Learners
+{
+    public class iTachLearner : TcpLearner
+    {
+    }
+}
