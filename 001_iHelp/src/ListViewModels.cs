@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using gc_commons.Devices;
-using gc_commons.Utils;
 
 using iHelp.Properties;
 

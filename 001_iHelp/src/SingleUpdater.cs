@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 using System.Timers;
-using gc_commons.Comms;
 using gc_commons.Firmware;
 using gc_commons.Devices;
 using System.Net.NetworkInformation;

@@ -476,7 +476,7 @@ namespace iHelp
                 // only the matching outermost end finishes it.
                 if (scrollPosSaveCount == 0) {
                     listViewBox.BeginUpdate();
-                    _ = listViewBox.LowLevelScrollPosition;
+                    savedScrollPos = listViewBox.LowLevelScrollPosition;
                 }
 
                 scrollPosSaveCount++;
@@ -722,13 +722,14 @@ namespace iHelp
                 Device device = ((DeviceContainer)listViewBox.SelectedObject).Device;
                 frmWifiConfig configWindow = new frmWifiConfig(device.Address, device.MAC_Address);
                 configWindow.Show(this);
+                this.Cursor = Cursors.Default;
             }
         }
 
         private void MACFileSave_Click(object sender, EventArgs e) {
             var addresses = new List<String>();
 
-            foreach (DeviceContainer entry in listViewBox.Items) {
+            foreach (DeviceContainer entry in listViewBox.Objects) {
                 addresses.Add(entry.Device.MAC_Address);
             }
 

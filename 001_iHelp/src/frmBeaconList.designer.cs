@@ -190,7 +190,7 @@ namespace iHelp
             // RightClickOpts
             // 
             RightClickOpts.ImageScalingSize = new System.Drawing.Size(20, 20);
-            RightClickOpts.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { MultiUpdate, Details, Configure, WFConnect, UpdateFirmware, Format, Blink, SetBranding, RefreshList, AddByIP, UpdateAll });
+            RightClickOpts.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { MultiUpdate, Details, Configure, WFConnect, UpdateFirmware, Format, Blink, SetBranding, RefreshList, AddByIP, UpdateAll, MACFileSave });
             RightClickOpts.Name = "RightClickOpts";
             RightClickOpts.Size = new System.Drawing.Size(249, 268);
             // 
