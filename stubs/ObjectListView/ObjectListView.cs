@@ -228,7 +228,8 @@ namespace BrightIdeasSoftware
             List<OLVListItem> items = objects.Select(MakeItem).ToList();
             if (comparer != null)
             {
-                items.Sort((x, y) => comparer.Compare(x, y));
+                // OrderBy keeps rows that compare equal in the order they were added.
+                items = items.OrderBy(item => item, Comparer<OLVListItem>.Create((x, y) => comparer.Compare(x, y))).ToList();
             }
             BeginUpdate();
             Items.Clear();
