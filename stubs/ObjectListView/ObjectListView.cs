@@ -116,11 +116,9 @@ namespace BrightIdeasSoftware
             {
                 lastSortColumn = PrimarySortColumn;
             }
-            Rebuild(ListViewItemSorter ?? new ColumnComparer(PrimarySortColumn, SecondarySortColumn, sortOrder));
-            if (AfterSorting != null)
-            {
-                AfterSorting(this, new AfterSortingEventArgs(lastSortColumn, sortOrder));
-            }
+            IComparer comparer = ListViewItemSorter ?? new ColumnComparer(PrimarySortColumn, SecondarySortColumn, sortOrder);
+            Rebuild(comparer);
+            RaiseAfterSorting(lastSortColumn, comparer);
         }
 
         protected override void OnColumnClick(ColumnClickEventArgs e)
@@ -129,10 +127,24 @@ namespace BrightIdeasSoftware
             var column = (OLVColumn)Columns[e.Column];
             sortOrder = (column == lastSortColumn && sortOrder == SortOrder.Ascending) ? SortOrder.Descending : SortOrder.Ascending;
             lastSortColumn = column;
-            Rebuild(new ColumnComparer(column, sortOrder));
+            IComparer comparer = new ColumnComparer(column, sortOrder);
+            Rebuild(comparer);
+            RaiseAfterSorting(column, comparer);
+        }
+
+        /// <summary>
+        /// A handler may install another ListViewItemSorter; the rows then follow it, as setting
+        /// the sorter of a Windows ListView sorts it.
+        /// </summary>
+        private void RaiseAfterSorting(OLVColumn column, IComparer used)
+        {
             if (AfterSorting != null)
             {
                 AfterSorting(this, new AfterSortingEventArgs(column, sortOrder));
+            }
+            if (ListViewItemSorter != null && ListViewItemSorter != used)
+            {
+                Rebuild(ListViewItemSorter);
             }
         }
 

@@ -39,7 +39,11 @@ namespace gc_commons.Devices
             {
                 // Any failure while binding or joining is reported as the port being busy, even
                 // when the real cause is something else.
-                client = new UdpClient(9131, AddressFamily.InterNetwork);
+                // Exclusive, so that a second program gets the busy error here too: mono would
+                // otherwise let both bind the port.
+                client = new UdpClient(AddressFamily.InterNetwork);
+                client.ExclusiveAddressUse = true;
+                client.Client.Bind(new IPEndPoint(IPAddress.Any, 9131));
                 foreach (IPAddress address in IPs)
                 {
                     client.JoinMulticastGroup(IPAddress.Parse("239.255.250.250"), address);
