@@ -58,9 +58,9 @@ namespace iHelp
             // 
             // btnOK
             // 
-            this.btnOK.Location = new System.Drawing.Point(197, 128);
+            this.btnOK.Location = new System.Drawing.Point(197, 125);
             this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new System.Drawing.Size(75, 23);
+            this.btnOK.Size = new System.Drawing.Size(75, 28);
             this.btnOK.TabIndex = 0;
             this.btnOK.Text = "OK";
             this.btnOK.UseVisualStyleBackColor = true;

@@ -83,7 +83,7 @@ namespace iHelp
             // 
             this.btnSave.Location = new System.Drawing.Point(205, 118);
             this.btnSave.Name = "btnSave";
-            this.btnSave.Size = new System.Drawing.Size(75, 23);
+            this.btnSave.Size = new System.Drawing.Size(75, 28);
             this.btnSave.TabIndex = 3;
             this.btnSave.Text = "Save";
             this.btnSave.UseVisualStyleBackColor = true;
@@ -93,7 +93,7 @@ namespace iHelp
             // 
             this.btnCancel.Location = new System.Drawing.Point(17, 118);
             this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Size = new System.Drawing.Size(75, 23);
+            this.btnCancel.Size = new System.Drawing.Size(75, 28);
             this.btnCancel.TabIndex = 4;
             this.btnCancel.Text = "Cancel";
             this.btnCancel.UseVisualStyleBackColor = true;
@@ -104,7 +104,7 @@ namespace iHelp
             this.AcceptButton = this.btnSave;
             this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(296, 153);
+            this.ClientSize = new System.Drawing.Size(296, 158);
             this.Controls.Add(this.lblSsid);
             this.Controls.Add(this.txtSsid);
             this.Controls.Add(this.lblSecurity);

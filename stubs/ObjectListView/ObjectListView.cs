@@ -34,6 +34,26 @@ namespace BrightIdeasSoftware
         public bool HasCollapsibleGroups { get; set; }
         public bool CellEditUseWholeCell { get; set; }
 
+        private IComparer itemSorter;
+
+        /// <summary>
+        /// The comparer that orders the rows. Setting it sorts the rows, as it does a Windows
+        /// ListView; the list sorts them itself, stably, so rows that compare equal keep their
+        /// order.
+        /// </summary>
+        public new IComparer ListViewItemSorter
+        {
+            get { return itemSorter; }
+            set
+            {
+                itemSorter = value;
+                if (value != null)
+                {
+                    Rebuild(value);
+                }
+            }
+        }
+
         public void BeginInit()
         {
         }
@@ -116,9 +136,8 @@ namespace BrightIdeasSoftware
             {
                 lastSortColumn = PrimarySortColumn;
             }
-            IComparer comparer = ListViewItemSorter ?? new ColumnComparer(PrimarySortColumn, SecondarySortColumn, sortOrder);
-            Rebuild(comparer);
-            RaiseAfterSorting(lastSortColumn, comparer);
+            Rebuild(ListViewItemSorter ?? new ColumnComparer(PrimarySortColumn, SecondarySortColumn, sortOrder));
+            RaiseAfterSorting(lastSortColumn);
         }
 
         protected override void OnColumnClick(ColumnClickEventArgs e)
@@ -127,24 +146,15 @@ namespace BrightIdeasSoftware
             var column = (OLVColumn)Columns[e.Column];
             sortOrder = (column == lastSortColumn && sortOrder == SortOrder.Ascending) ? SortOrder.Descending : SortOrder.Ascending;
             lastSortColumn = column;
-            IComparer comparer = new ColumnComparer(column, sortOrder);
-            Rebuild(comparer);
-            RaiseAfterSorting(column, comparer);
+            Rebuild(new ColumnComparer(column, sortOrder));
+            RaiseAfterSorting(column);
         }
 
-        /// <summary>
-        /// A handler may install another ListViewItemSorter; the rows then follow it, as setting
-        /// the sorter of a Windows ListView sorts it.
-        /// </summary>
-        private void RaiseAfterSorting(OLVColumn column, IComparer used)
+        private void RaiseAfterSorting(OLVColumn column)
         {
             if (AfterSorting != null)
             {
                 AfterSorting(this, new AfterSortingEventArgs(column, sortOrder));
-            }
-            if (ListViewItemSorter != null && ListViewItemSorter != used)
-            {
-                Rebuild(ListViewItemSorter);
             }
         }
 
@@ -233,7 +243,7 @@ namespace BrightIdeasSoftware
 
         /// <summary>
         /// Makes every row again from the model objects, in the comparer's order when one is
-        /// given, and groups them.
+        /// given, and groups them. Selected rows stay selected.
         /// </summary>
         private void Rebuild(IComparer comparer)
         {
@@ -243,11 +253,16 @@ namespace BrightIdeasSoftware
                 // OrderBy keeps rows that compare equal in the order they were added.
                 items = items.OrderBy(item => item, Comparer<OLVListItem>.Create((x, y) => comparer.Compare(x, y))).ToList();
             }
+            var selected = new HashSet<object>(SelectedItems.Cast<OLVListItem>().Select(item => item.RowObject));
             BeginUpdate();
             Items.Clear();
             Groups.Clear();
             ApplyGroups(items);
             Items.AddRange(items.ToArray());
+            foreach (OLVListItem item in items.Where(item => selected.Contains(item.RowObject)))
+            {
+                item.Selected = true;
+            }
             EndUpdate();
         }
 
