@@ -322,11 +322,11 @@ namespace StandInUnits
         /// </summary>
         public string Error(string what)
         {
-            string[] codes;
-            if (Kind == "iTach") codes = new[] { "ERR_001", "ERR_003", "ERR_010" };
-            else if (Kind == "GC100") codes = new[] { "Unknown Command 1", "Unknown Command 4", "Unknown Command 10" };
-            else codes = new[] { "ERR 001", "ERR 003", "ERR IR006" };
-            return what == "command" ? codes[0] : what == "connector" ? codes[1] : codes[2];
+            string[] table;
+            if (Kind == "iTach") table = new[] { "ERR_001", "ERR_003", "ERR_010" };
+            else if (Kind == "GC100") table = new[] { "Unknown Command 1", "Unknown Command 4", "Unknown Command 10" };
+            else table = new[] { "ERR 001", "ERR 003", "ERR IR006" };
+            return what == "command" ? table[0] : what == "connector" ? table[1] : table[2];
         }
 
         /// <summary>

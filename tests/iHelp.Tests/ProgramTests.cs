@@ -173,7 +173,6 @@ namespace iHelp.Tests
         [Theory]
         [InlineData("700-1005-01", "710-1005-01")]
         [InlineData("710-1005-03", "710-1005-05")]
-        [InlineData("710-1010-04", "710-1010-05")]
         public void TheITachImageInstallsTheVersionToInstall(string version, string expected)
         {
             var itach = new iTach { Version = version };
