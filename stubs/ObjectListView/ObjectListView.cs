@@ -49,7 +49,7 @@ namespace BrightIdeasSoftware
                 itemSorter = value;
                 if (value != null)
                 {
-                    Rebuild(value);
+                    Arrange(Items.Cast<OLVListItem>().ToList(), value);
                 }
             }
         }
@@ -242,15 +242,22 @@ namespace BrightIdeasSoftware
         }
 
         /// <summary>
-        /// Makes every row again from the model objects, in the comparer's order when one is
-        /// given, and groups them. Selected rows stay selected.
+        /// Makes every row again from the model objects and arranges them.
         /// </summary>
         private void Rebuild(IComparer comparer)
         {
-            List<OLVListItem> items = objects.Select(MakeItem).ToList();
+            Arrange(objects.Select(MakeItem).ToList(), comparer);
+        }
+
+        /// <summary>
+        /// Shows the rows in the comparer's order when one is given, grouped. Selected rows stay
+        /// selected.
+        /// </summary>
+        private void Arrange(List<OLVListItem> items, IComparer comparer)
+        {
             if (comparer != null)
             {
-                // OrderBy keeps rows that compare equal in the order they were added.
+                // OrderBy keeps rows that compare equal in the order they come in.
                 items = items.OrderBy(item => item, Comparer<OLVListItem>.Create((x, y) => comparer.Compare(x, y))).ToList();
             }
             var selected = new HashSet<object>(SelectedItems.Cast<OLVListItem>().Select(item => item.RowObject));

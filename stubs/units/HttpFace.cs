@@ -220,6 +220,15 @@ namespace StandInUnits
             return Reply.Json(new { stored = name, bytes = content.Length });
         }
 
+        private Reply Format()
+        {
+            lock (unit.Files)
+            {
+                unit.Files.Clear();
+            }
+            return Reply.Json(new { status = "formatted" });
+        }
+
         private Reply Network(Request request)
         {
             if (!unit.IsWifi)
@@ -266,11 +275,7 @@ namespace StandInUnits
             }
             if (call == "POST /api/v1/disk/format/")
             {
-                lock (unit.Files)
-                {
-                    unit.Files.Clear();
-                }
-                return Reply.Json(new { status = "formatted" });
+                return Format();
             }
             if (irPort.Success)
             {
@@ -342,11 +347,7 @@ namespace StandInUnits
             }
             if (call == "POST /api/host/storage/format/")
             {
-                lock (unit.Files)
-                {
-                    unit.Files.Clear();
-                }
-                return Reply.Json(new { status = "formatted" });
+                return Format();
             }
             if (call == "POST /api/host/reset/")
             {

@@ -19,6 +19,14 @@ namespace StandInUnits
 
         [JsonIgnore]
         public string Folder { get; set; }
+
+        /// <summary>
+        /// The sendir lines of a codes file beside the units file.
+        /// </summary>
+        public string[] ReadCodes(string name)
+        {
+            return File.ReadAllLines(Path.Combine(Folder, name)).Where(line => line.Trim() != "").ToArray();
+        }
     }
 
     public static class Program
@@ -64,7 +72,7 @@ namespace StandInUnits
             }
             if (settings.SerialLearnerPath != null)
             {
-                string[] codes = File.ReadAllLines(Path.Combine(settings.Folder, settings.SerialLearnerCodes)).Where(line => line.Trim() != "").ToArray();
+                string[] codes = settings.ReadCodes(settings.SerialLearnerCodes);
                 new Thread(() => GcIrl.Serve(settings.SerialLearnerPath + ".unit", codes)) { IsBackground = true }.Start();
                 Console.WriteLine("GC-IRL on the serial port " + settings.SerialLearnerPath);
             }

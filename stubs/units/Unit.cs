@@ -114,7 +114,7 @@ namespace StandInUnits
         {
             if (Codes != null)
             {
-                codes = File.ReadAllLines(Path.Combine(settings.Folder, Codes)).Where(line => line.Trim() != "").ToArray();
+                codes = settings.ReadCodes(Codes);
             }
             if (Kind == "GC200" && Fields.ContainsKey("Config-Ver"))
             {
