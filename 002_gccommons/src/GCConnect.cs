@@ -88,9 +88,14 @@ namespace gc_commons
         /// <summary>
         /// Sends the command and returns the line of its reply that contains one of expected, or
         /// its first line when none is given. Text received before the command is dropped.
+        /// Returns an empty reply when the connection was refused.
         /// </summary>
         public string RunCommand(string command, params string[] expected)
         {
+            if (stream == null)
+            {
+                return "";
+            }
             lock (bufferLock)
             {
                 ReadAvailable();

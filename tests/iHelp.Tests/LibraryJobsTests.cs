@@ -48,6 +48,8 @@ namespace iHelp.Tests
             Assert.Contains(LearnOne(serial), Codes);
             Assert.Equal("device,GC-IRL", serial.Device.Trim());
             serial.Disconnect();
+
+            Assert.Null(DeviceFactory.buildDevice("10.77.0.5").GetNewLearner());
         }
 
         [Fact]
