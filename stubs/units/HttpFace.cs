@@ -3,11 +3,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -54,53 +52,34 @@ namespace StandInUnits
 
         public void Start()
         {
-            var listener = new TcpListener(IPAddress.Parse(unit.Address), 80);
-            listener.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    TcpClient client = listener.AcceptTcpClient();
-                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
-                }
-            }) { IsBackground = true }.Start();
+            unit.Listen(80, Serve);
         }
 
         private void Serve(TcpClient client)
         {
+            NetworkStream stream = client.GetStream();
+            Request request = ReadRequest(stream);
+            if (request == null)
+            {
+                return;
+            }
+            Reply reply;
             try
             {
-                NetworkStream stream = client.GetStream();
-                Request request = ReadRequest(stream);
-                if (request == null)
-                {
-                    return;
-                }
-                Reply reply;
-                try
-                {
-                    reply = Route(request);
-                }
-                catch (Exception e)
-                {
-                    reply = Reply.Error(400, e.Message);
-                }
-                Program.Log(unit, string.Format("HTTP {0} {1} -> {2}", request.Method, request.Path, reply.Status));
-                byte[] body = Encoding.UTF8.GetBytes(reply.Body);
-                string head = string.Format("HTTP/1.1 {0} {1}\r\nContent-Type: {2}\r\nContent-Length: {3}\r\n{4}Connection: close\r\n\r\n",
-                    reply.Status, StatusText(reply.Status), reply.Body.StartsWith("{") ? "application/json" : "text/plain", body.Length,
-                    reply.Challenge == null ? "" : "WWW-Authenticate: " + reply.Challenge + "\r\n");
-                byte[] headBytes = Encoding.ASCII.GetBytes(head);
-                stream.Write(headBytes, 0, headBytes.Length);
-                stream.Write(body, 0, body.Length);
+                reply = Route(request);
             }
-            catch (IOException)
+            catch (Exception e)
             {
+                reply = Reply.Error(400, e.Message);
             }
-            finally
-            {
-                client.Close();
-            }
+            Program.Log(unit, string.Format("HTTP {0} {1} -> {2}", request.Method, request.Path, reply.Status));
+            byte[] body = Encoding.UTF8.GetBytes(reply.Body);
+            string head = string.Format("HTTP/1.1 {0} {1}\r\nContent-Type: {2}\r\nContent-Length: {3}\r\n{4}Connection: close\r\n\r\n",
+                reply.Status, StatusText(reply.Status), reply.Body.StartsWith("{") ? "application/json" : "text/plain", body.Length,
+                reply.Challenge == null ? "" : "WWW-Authenticate: " + reply.Challenge + "\r\n");
+            byte[] headBytes = Encoding.ASCII.GetBytes(head);
+            stream.Write(headBytes, 0, headBytes.Length);
+            stream.Write(body, 0, body.Length);
         }
 
         private static string StatusText(int status)

@@ -155,7 +155,10 @@ namespace StandInUnits
             }
         }
 
-        private void Listen(int port, Action<TcpClient> session)
+        /// <summary>
+        /// Accepts connections on the port of the unit's address, one thread and session each.
+        /// </summary>
+        public void Listen(int port, Action<TcpClient> session)
         {
             var listener = new TcpListener(IPAddress.Parse(Address), port);
             listener.Start();
