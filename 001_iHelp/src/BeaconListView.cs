@@ -87,7 +87,7 @@ namespace iHelp {
             }
         }
 
-        public class CustomGroupComparer : OLVGroupComparer {
+        public class CustomGroupComparer : OLVGroupComparer, IComparer<OLVGroup> {
             private SortOrder sortOrder;
             public CustomGroupComparer(SortOrder order) : base(order) {
                 this.sortOrder = order;
@@ -102,7 +102,7 @@ namespace iHelp {
             public new int Compare(OLVGroup x, OLVGroup y) {
                  int compareResult;
                 if(string.IsNullOrWhiteSpace((string)x.SortValue) && string.IsNullOrWhiteSpace(x.Header)) {
-                    compareResult = 1;
+                    compareResult = string.IsNullOrWhiteSpace((string)y.SortValue) && string.IsNullOrWhiteSpace(y.Header) ? 0 : 1;
                 }
                 else if(string.IsNullOrWhiteSpace((string)y.SortValue) && string.IsNullOrWhiteSpace(y.Header)) {
                     compareResult = -1;
@@ -133,13 +133,13 @@ namespace iHelp {
             if(container is BeaconContainer) {
                 if(((BeaconContainer)container).Discover) {
                     e.Item.ForeColor = Color.SeaGreen;
-                    // AutoReset is false, so the timer fires once. After 1000 ms it clears
-                    // Discover and redraws only this row, which lets the next format pick the grey
-                    // or black colour.
-                    System.Timers.Timer timer = new System.Timers.Timer(1000) { AutoReset = false };
+                    // AutoReset is false, so the timer fires once. After 1000 ms, on the list's own
+                    // thread, it clears Discover and refreshes only this unit's row, so the format
+                    // picks the grey or black colour.
+                    System.Timers.Timer timer = new System.Timers.Timer(1000) { AutoReset = false, SynchronizingObject = this };
                     timer.Elapsed += delegate(Object source, ElapsedEventArgs te) {
                         ((BeaconContainer)container).Discover = false;
-                        RedrawItems(e.Item.Index, e.Item.Index, false);
+                        RefreshObject(container);
                     };
                     timer.Start();
                 }

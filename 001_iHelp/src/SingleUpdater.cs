@@ -238,8 +238,8 @@ namespace iHelp
 		
         /// <summary>
         /// A baseline of 0 means none was taken. After 35 s the current count becomes the baseline.
-        /// Example: a baseline of 10 runs nextStep when the count reaches 13. After 180 s the
-        /// update fails.
+        /// Example: a baseline of 10 runs nextStep when the count reaches 13. After 180 s without
+        /// that the update fails.
         /// </summary>
         void RebootTimer_Tick(object sender, EventArgs args)
         {
@@ -255,6 +255,7 @@ namespace iHelp
                 //We're fairly confident the unit has rebooted.
                 RebootTimer.Enabled = false;
                 nextStep();
+                return;
             }
 
 			if (System.DateTime.Now.Subtract(RebootTimeStamp).TotalSeconds > 180.0)
@@ -267,12 +268,13 @@ namespace iHelp
         private void RebootIPTimer_Tick(object sender, EventArgs args)
         {
             // Each 2 s tick sends one ping with a 500 ms timeout. The first reply is taken as the
-            // reboot being finished. The limit is 120 s.
+            // reboot being finished. The limit is 120 s without a reply.
             PingReply reply = pingSender.Send(Item.Device.Address, 500);
             if(reply.Status == IPStatus.Success)
             {
                 RebootIPTimer.Enabled = false;
                 nextStep();
+                return;
             }
             if (System.DateTime.Now.Subtract(RebootTimeStamp).TotalSeconds > 120.0)
             {

@@ -56,6 +56,8 @@ namespace iHelp
 
         public virtual void ClearStatus()
         {
+            Status = STATUS_NONE;
+            Device.Busy = false;
             ImageIndex = STATUS_NONE;
         }
 

@@ -226,9 +226,11 @@ namespace iHelp
                 Beacon existingBeacon;
                 
                 if (entry is IPDeviceContainer) {
-                    // IPDeviceContainer, separate out view
+                    // IPDeviceContainer, separate out view: the beacon row takes its place
+                    listViewBox.RemoveObject(entry);
                     entry = new BeaconContainer(beacon);
                     ((BeaconContainer)entry).Beacon.RegisterNewBeacon();
+                    listViewBox.AddObject(entry);
                 }
                 else {
                     // The running count is copied into the incoming beacon before Update is
@@ -428,11 +430,14 @@ namespace iHelp
                     SetUnitAlert(entry.Device.MAC_Address, GetUnreachableMessage(entry, "Attempt to ping was cancelled."), 5);
                 } else if (e.Error != null) {
                     SetUnitAlert(entry.Device.MAC_Address, GetUnreachableMessage(entry, e.Error.Message), 5);
+                } else if (e.Reply.Status != System.Net.NetworkInformation.IPStatus.Success) {
+                    SetUnitAlert(entry.Device.MAC_Address, GetUnreachableMessage(entry, "Ping got no reply: " + e.Reply.Status), 5);
                 } else {
-                    // Any completion without an error or cancel clears the row's alert.
+                    // Only a reply clears the row's alert.
                     ClearAlerts(entry.Device.MAC_Address);
                 }
             }
+            ((System.Net.NetworkInformation.Ping)sender).Dispose();
         }
 
         /// <summary>
@@ -440,7 +445,8 @@ namespace iHelp
         /// </summary>
         /// <param name="mac">MAC ID of the unit</param>
         public void ClearAlerts(string mac) {
-            listViewBox.FindEntryByMac(mac).ClearStatus();
+            // The row may be gone by now (Refresh or expiry); then there is nothing to clear.
+            listViewBox.FindEntryByMac(mac)?.ClearStatus();
         }
 
         /// <summary>
@@ -453,10 +459,13 @@ namespace iHelp
         /// If 3 is sent, set device back to 0
         /// </see>
         public void SetUnitAlert(string mac, string alert, int level) {
-            // The MAC must match a row still in the list. Levels 0 and 3 both clear the alert.
-            // Levels 1 and 2 set Status to that number with the message. Any other level leaves
-            // Status as it is.
+            // A MAC without a row in the list changes nothing. Levels 0 and 3 both clear the
+            // alert. Levels 1, 2 and 5 (unreachable) set Status to that number with the message.
+            // Any other level leaves Status as it is.
             DeviceContainer entry = listViewBox.FindEntryByMac(mac);
+            if (entry == null) {
+                return;
+            }
             if (level == 0 || level == 3) {
                 entry.ClearStatus();
             } else if (level == 1) {
@@ -464,6 +473,9 @@ namespace iHelp
                 entry.StatusMessage = alert;
             } else if (level == 2) {
                 entry.Status = 2;
+                entry.StatusMessage = alert;
+            } else if (level == 5) {
+                entry.Status = 5;
                 entry.StatusMessage = alert;
             }
             // The row is redrawn so colIcon's ImageGetter picks up the new Status.
@@ -798,7 +810,7 @@ namespace iHelp
                     System.Threading.Tasks.Task.Run(() => {
                             try {
                                 // GC200 is rebooted after formatting; Flex is only formatted.
-                                // Errors are written only to the console.
+                                // Errors are written to the console and shown to the user.
                                 if (entry.Device is Flex) {
                                     ((Flex)entry.Device).Format();
                                 } else if (entry.Device is GC200) {
@@ -809,6 +821,7 @@ namespace iHelp
                                 }
                             } catch (Exception ex) {
                                 Console.WriteLine(ex.Message);
+                                Utils.ShowMessage(String.Format(MSG_COMMANDFAILEDWITHERROR, ex.Message), MSGTITLE_COMMANDFAILED, true);
                             } finally {
                                 entry.Busy = false;
                             }
@@ -896,10 +909,14 @@ namespace iHelp
 
         private void setBrand(Flex flex, String make, String model, String host) {
             // The done message follows SetBrand only when it returns normally. Errors raised
-            // inside this task never reach the catch in SetBranding_Click.
+            // inside this task never reach the catch in SetBranding_Click, so they are shown here.
             System.Threading.Tasks.Task.Run(() => {
-                    flex.SetBrand(make, model, host);
-                    Utils.ShowMessage(MSG_BRANDDONE, MSGTITLE_BRAND);
+                    try {
+                        flex.SetBrand(make, model, host);
+                        Utils.ShowMessage(MSG_BRANDDONE, MSGTITLE_BRAND);
+                    } catch (Exception exception) {
+                        Utils.ShowMessage(String.Format(MSG_BRANDFAIL, exception.Message), MSGTITLE_BRAND, true);
+                    }
                 });
         }
         #endregion

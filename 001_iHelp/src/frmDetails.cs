@@ -145,11 +145,14 @@ namespace iHelp
             UnitDetails.SelectionStart = 0;
         }
 
+        private static readonly Font fontNorm = new Font("System", 8, FontStyle.Regular);
+        private static readonly Font fontBold = new Font("System", 8, FontStyle.Bold );
+
         private void OutputText(Int32 iFontSelect, String strOut)
         {
-            Font fontNorm = new Font("System", 8, FontStyle.Regular);
-            Font fontBold = new Font("System", 8, FontStyle.Bold );
-
+            // Putting the caret at the end makes the style apply at the append point, even after
+            // a caller moved it back to the top.
+            UnitDetails.SelectionStart = UnitDetails.Text.Length;
             // The style is set on the selection before appending, so it applies to the new text.
             // Style 3 leaves the background from the previous call.
             switch (iFontSelect)
@@ -176,8 +179,6 @@ namespace iHelp
             }
 
             UnitDetails.AppendText(strOut);
-            // Putting the caret at the end makes the next call's style apply at the append point.
-            UnitDetails.SelectionStart = UnitDetails.Text.Length;
             UnitDetails.Update();
         }
 

@@ -42,13 +42,36 @@ namespace iHelp.Tests
 
         public static T Get<T>(object target, string field)
         {
+            return (T)Field(target, field).GetValue(target);
+        }
+
+        public static void Set(object target, string field, object value)
+        {
+            Field(target, field).SetValue(target, value);
+        }
+
+        private static FieldInfo Field(object target, string field)
+        {
             Type type = target.GetType();
             FieldInfo info;
             while ((info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)) == null)
             {
                 type = type.BaseType;
             }
-            return (T)info.GetValue(target);
+            return info;
+        }
+
+        /// <summary>
+        /// Lets the form's thread handle what was posted to it until the condition holds, for up
+        /// to ten seconds.
+        /// </summary>
+        public static void PumpUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+                System.Windows.Forms.Application.DoEvents();
+            }
         }
 
         /// <summary>

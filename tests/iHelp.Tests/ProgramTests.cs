@@ -61,6 +61,45 @@ namespace iHelp.Tests
             Assert.StartsWith("A firmware update is available", item.ToolTipText);
         }
 
+        [Fact]
+        public void ADiscoveredUnitIsGreenForASecondAndUngroupedUnitsComeFirst()
+        {
+            IntPtr handle = list.Handle;
+            Helpers.Call(form, "UpdateWithBeacon", Beacon.MakeBeacon("AMXB<-UUID=NorsaVio_000C1E0000H1><-Make=NorsaVio><-Model=GC200 IR><-Revision=710-4001-03><-Line=A><-Unit_SN=4711><-Config-URL=http://10.77.0.9>"));
+            // A unit already listed that sends a discovery beacon shows green. It answers pings and
+            // auto refresh is off, so nothing but its own timer formats the row again.
+            Helpers.Get<CheckBox>(form, "ckbExpire").Checked = false;
+            for (int i = 0; i < 2; i++)
+            {
+                Beacon discovery = Helpers.MakeBeacon("000C1E0000H2", "710-1005-05", "<-Status=Host:Discover>");
+                discovery.Device.Address = "10.77.0.2";
+                Helpers.Call(form, "UpdateWithBeacon", discovery);
+            }
+            OLVListItem discovered = list.Items.Cast<OLVListItem>().Single(item => ((DeviceContainer)item.RowObject).Mac == "000C1E0000H2");
+            Assert.Equal(Color.SeaGreen, discovered.ForeColor);
+            Assert.Equal(new[] { "", "A: 4711" }, list.Groups.Cast<ListViewGroup>().Select(group => group.Header));
+
+            Helpers.PumpUntil(() => list.Items.Cast<OLVListItem>().All(item => item.ForeColor == Color.Black));
+            Assert.All(list.Items.Cast<OLVListItem>(), item => Assert.Equal(Color.Black, item.ForeColor));
+        }
+
+        [Fact]
+        public void AUnitThatAnswersNoPingIsMarkedUnreachable()
+        {
+            // Nothing answers at 10.77.0.9.
+            Helpers.Call(form, "UpdateWithBeacon", Helpers.MakeBeacon("000C1E0000J1", "710-1005-05"));
+            DeviceContainer row = Assert.Single(Rows());
+            Helpers.PumpUntil(() => row.Status == DeviceContainer.STATUS_UNREACHABLE);
+            Assert.Equal(DeviceContainer.STATUS_UNREACHABLE, row.Status);
+            Assert.StartsWith("Device appears to be unreachable.", row.StatusMessage);
+
+            // A ping that ends after Refresh emptied the list finds no row and changes nothing.
+            Helpers.Call(form, "Refresh_Click", null, EventArgs.Empty);
+            Helpers.Call(form, "ClearAlerts", "000C1E0000J1");
+            Helpers.Call(form, "SetUnitAlert", "000C1E0000J1", "gone", 5);
+            Assert.Empty(Rows());
+        }
+
         [Theory]
         [InlineData("710-3000-10Z", "", 2, "This device has an invalid firmware version")]
         [InlineData("710-1005-04", "<-PGM_Incomplete=1><-Status=Error:MACID>", 1, "A firmware update is available")]

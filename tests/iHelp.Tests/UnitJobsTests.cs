@@ -29,6 +29,10 @@ namespace iHelp.Tests
             var row = Assert.IsType<IPDeviceContainer>(Assert.Single(Helpers.Get<BeaconListView>(form, "listViewBox").Objects.Cast<DeviceContainer>()));
             Assert.Equal("iTach Flex IP", row.Model);
             Assert.Equal("000C1E010003", row.Mac);
+
+            // Its first beacon turns the row into a beacon row.
+            Helpers.Call(form, "UpdateWithBeacon", Helpers.MakeBeacon("000C1E010003", "710-3000-12"));
+            Assert.IsType<BeaconContainer>(Assert.Single(Helpers.Get<BeaconListView>(form, "listViewBox").Objects.Cast<DeviceContainer>()));
         }
 
         [Fact]
@@ -60,6 +64,28 @@ namespace iHelp.Tests
             {
                 listener.Stop();
             }
+        }
+
+        [Fact]
+        public void ARebootSeenLateRunsTheNextStepWithoutAlsoFailing()
+        {
+            var reports = new System.Collections.Generic.List<bool>();
+            int steps = 0;
+            var byIP = new SingleUpdater(new IPDeviceContainer(DeviceFactory.buildDevice("10.77.0.2")), status => { }, (success, message) => reports.Add(success));
+            var beacon = new BeaconContainer(Helpers.MakeBeacon("000C1E010002", "710-1005-05"));
+            var byBeacon = new SingleUpdater(beacon, status => { }, (success, message) => reports.Add(success));
+            foreach (SingleUpdater updater in new[] { byIP, byBeacon })
+            {
+                Helpers.Set(updater, "nextStep", (Action)(() => steps++));
+                Helpers.Set(updater, "RebootTimeStamp", DateTime.Now.AddSeconds(-200));
+            }
+            Helpers.Set(byBeacon, "beaconCount", 1);
+            beacon.Beacon.BeaconCount = 4;
+
+            Helpers.Call(byIP, "RebootIPTimer_Tick", null, EventArgs.Empty);
+            Helpers.Call(byBeacon, "RebootTimer_Tick", null, EventArgs.Empty);
+            Assert.Equal(2, steps);
+            Assert.Empty(reports);
         }
 
         [Fact]
