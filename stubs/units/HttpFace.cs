@@ -19,6 +19,7 @@ namespace StandInUnits
             public string Path;
             public string Authorization;
             public string ContentType;
+            public string ContentEncoding;
             public byte[] Body;
 
             public string Text { get { return Encoding.ASCII.GetString(Body); } }
@@ -118,6 +119,7 @@ namespace StandInUnits
                 if (name == "content-length") length = int.Parse(value);
                 if (name == "authorization") request.Authorization = value;
                 if (name == "content-type") request.ContentType = value;
+                if (name == "content-encoding") request.ContentEncoding = value;
                 if (name == "transfer-encoding" && value.ToLowerInvariant() == "chunked") chunked = true;
                 if (name == "expect" && value.ToLowerInvariant() == "100-continue")
                 {
@@ -250,6 +252,11 @@ namespace StandInUnits
             }
             if (file.Success)
             {
+                // A page sent as gzip must be gzip data (1F 8B first), or the unit can't serve it.
+                if (request.ContentEncoding == "gzip" && !(request.Body.Length > 1 && request.Body[0] == 0x1F && request.Body[1] == 0x8B))
+                {
+                    return Reply.Error(400, "Not gzip data");
+                }
                 return Store(file.Groups[1].Value, request.Body);
             }
             if (call == "POST /api/v1/disk/format/")

@@ -38,6 +38,10 @@ namespace StandInUnits
         private readonly object stateLock = new object();
         private DateTime rebootUntil = DateTime.MinValue;
         private string[] codes = new string[0];
+        /// <summary>
+        /// A GC100's serial connectors ("1:1", "1:2") set to the GC-IRL's 9600 baud.
+        /// </summary>
+        private readonly HashSet<string> serialAt9600 = new HashSet<string>();
 
         public string Field(string key)
         {
@@ -131,8 +135,8 @@ namespace StandInUnits
             }
             if (Kind == "GC100")
             {
-                Listen(4999, SerialLearnerSession);
-                Listen(5000, SerialLearnerSession);
+                Listen(4999, client => SerialLearnerSession(client, "1:1"));
+                Listen(5000, client => SerialLearnerSession(client, "1:2"));
             }
             new Thread(() => SendBeacons(settings)) { IsBackground = true }.Start();
         }
@@ -300,6 +304,14 @@ namespace StandInUnits
                         Write(stream, command + "\r");
                         break;
                     case "set_SERIAL":
+                        if (parts.Length > 2)
+                        {
+                            lock (serialAt9600)
+                            {
+                                if (parts[2] == "9600") serialAt9600.Add(parts[1]);
+                                else serialAt9600.Remove(parts[1]);
+                            }
+                        }
                         Write(stream, command.Substring(4) + "\r");
                         break;
                     default:
@@ -412,14 +424,18 @@ namespace StandInUnits
 
         /// <summary>
         /// TCP 4999 and 5000, a GC100's serial connectors with a GC-IRL attached: it sends what it
-        /// learns as GC-IRL lines, one a second.
+        /// learns as GC-IRL lines, one a second, once the connector is set to 9600 baud.
         /// </summary>
-        private void SerialLearnerSession(TcpClient client)
+        private void SerialLearnerSession(TcpClient client, string connector)
         {
             NetworkStream stream = client.GetStream();
             for (int i = 0; codes.Length > 0; i++)
             {
                 Thread.Sleep(1000);
+                lock (serialAt9600)
+                {
+                    if (!serialAt9600.Contains(connector)) continue;
+                }
                 Write(stream, GcIrl.Compress(codes[i % codes.Length]) + "\r");
             }
         }

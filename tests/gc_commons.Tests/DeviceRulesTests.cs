@@ -53,8 +53,8 @@ namespace gc_commons.Tests
         }
 
         [Theory]
-        [InlineData("710-3000-23", false, false)]
-        [InlineData("710-3000-23c12", false, false)]
+        [InlineData("710-3000-26", false, false)]
+        [InlineData("710-3000-26c12", false, false)]
         [InlineData("710-3000-23b3", true, true)]
         [InlineData("710-2000-22", false, true)]
         public void FlexDevBuildAndNeedsUpgrade(string version, bool dev, bool needs)
@@ -90,6 +90,7 @@ namespace gc_commons.Tests
         [Theory]
         [InlineData("NorsaVio_GC200_2", false)]
         [InlineData("NorsaVio_GC200_1.25", true)]
+        [InlineData("NorsaVio_GC200_1.3", false)]
         [InlineData("NorsaVio_GC200_1.0", true)]
         [InlineData("GC200_1.3", true)]
         [InlineData("", true)]

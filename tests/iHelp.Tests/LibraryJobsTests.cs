@@ -43,6 +43,12 @@ namespace iHelp.Tests
             Assert.Contains(LearnOne(gc100), Codes);
             gc100.StopLearn();
             gc100.Disconnect();
+            Assert.ThrowsAny<Exception>(() => ((TcpLearner)gc100).SendIR("getversion\r"));
+            var secondConnector = new GCTcpCommLearner(2);
+            Assert.True(secondConnector.Connect(DeviceFactory.buildDevice("10.77.0.4")));
+            Assert.Contains(LearnOne(secondConnector), Codes);
+            secondConnector.StopLearn();
+            secondConnector.Disconnect();
 
             Learner serial = new GCIRL { Address = "/tmp/ttyGCIRL" }.GetNewLearner();
             Assert.Contains(LearnOne(serial), Codes);
@@ -102,6 +108,16 @@ namespace iHelp.Tests
                 {
                     zip.PutNextEntry(new ZipEntry(name));
                     byte[] page = System.Text.Encoding.ASCII.GetBytes("<html>" + name + "</html>");
+                    if (name == "www/index.html")
+                    {
+                        // Every page but success.html goes up as gzip data.
+                        var gzipped = new MemoryStream();
+                        using (var gzip = new System.IO.Compression.GZipStream(gzipped, System.IO.Compression.CompressionMode.Compress))
+                        {
+                            gzip.Write(page, 0, page.Length);
+                        }
+                        page = gzipped.ToArray();
+                    }
                     zip.Write(page, 0, page.Length);
                 }
             }

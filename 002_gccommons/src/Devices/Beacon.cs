@@ -187,6 +187,8 @@ namespace gc_commons.Devices
                     localDevice.UnitAddress = remoteDevice.UnitAddress;
                     needsTableChange = true;
                 }
+                localDevice.WebpageVersion = remoteDevice.WebpageVersion;
+                localDevice.Line = remoteDevice.Line;
             }
 
             // This one will always be updated without making changes in the UI
@@ -370,7 +372,7 @@ namespace gc_commons.Devices
         /// Older firmware sent the PCB part number after an empty "=&gt;" as
         /// "&lt;-PCB_PN=&gt;value&gt;". If nothing matches, the result is an empty string.
         /// </summary>
-        private static Regex oldPcbRegex = new Regex(@"<-PCB_PN=>([0-9A-F-]+)>");
+        private static Regex oldPcbRegex = new Regex(@"<-PCB_PN=>([^>]+)>");
         private static string tryOldPcbPn(string str)
         {
             return oldPcbRegex.Match(str).Groups[1].Value;

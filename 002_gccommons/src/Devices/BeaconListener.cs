@@ -48,11 +48,13 @@ namespace gc_commons.Devices
                 {
                     client.JoinMulticastGroup(IPAddress.Parse("239.255.250.250"), address);
                 }
-                client.BeginReceive(new AsyncCallback(BeaconReceivedCallback), client);
                 closed = false;
+                client.BeginReceive(new AsyncCallback(BeaconReceivedCallback), client);
             }
             catch (Exception )
             {
+                // The socket is closed again, so the port is not kept from a later start.
+                client?.Close();
                 throw new BeaconPortBusyException();
             }
 
@@ -73,7 +75,15 @@ namespace gc_commons.Devices
             if (result != null)
             {
                 IPEndPoint ep = new IPEndPoint(0, 0);
-                udpBeaconBuffer = udpClient.EndReceive(result, ref ep);
+                try
+                {
+                    udpBeaconBuffer = udpClient.EndReceive(result, ref ep);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Stop closed the socket after the check above.
+                    return;
+                }
                 if (udpBeaconBuffer != null)
                 {
                     String DataReceived = Encoding.ASCII.GetString(udpBeaconBuffer, 0,
@@ -93,7 +103,14 @@ namespace gc_commons.Devices
                     { }
                 }
             }
-            udpClient.BeginReceive(new AsyncCallback(BeaconReceivedCallback), udpClient);
+            try
+            {
+                udpClient.BeginReceive(new AsyncCallback(BeaconReceivedCallback), udpClient);
+            }
+            catch (ObjectDisposedException)
+            {
+                // Stopped while the beacon was handled.
+            }
         }
 
         public void Stop()

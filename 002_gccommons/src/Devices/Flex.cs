@@ -15,8 +15,8 @@ namespace gc_commons.Devices {
         private const string FLEXIP = "3000";
         private const string FLEXWF = "2000";
 
-        public const decimal CURRENT_ETHERNET_VERSION = 23;
-        public const decimal CURRENT_WIFI_VERSION = 23;
+        public const decimal CURRENT_ETHERNET_VERSION = 26;
+        public const decimal CURRENT_WIFI_VERSION = 26;
 
         public const string CURRENT_ETHERNET_VERSION_FULL = "710-3000-26";
         public const string CURRENT_WIFI_VERSION_FULL = "710-2000-26";
@@ -81,18 +81,21 @@ namespace gc_commons.Devices {
 
         internal override void Populate() {
             var c = new GCConnect();
-            // The TCP session stays open across the HTTP identity read; if any step throws,
-            // DisconnectTcp is never reached.
+            // The TCP session stays open across the HTTP identity read; it is closed even when a
+            // step throws.
             c.ConnectTcp(Address, 4998);
-            var id = new HttpModels.Flex.Id().Get<HttpModels.Flex.Id>(Address);
-            Make = id.Make;
-            Model = id.Model;
-            PCB = id.Board;
-            Version = id.Firmware;
-            // Drops the first 11 characters of the reply before trimming, so it relies on a
-            // fixed-length prefix ahead of the MAC.
-            MAC_Address = c.RunCommand("getmac\r", "MAC").Substring(11).Trim();
-            c.DisconnectTcp();
+            try {
+                var id = new HttpModels.Flex.Id().Get<HttpModels.Flex.Id>(Address);
+                Make = id.Make;
+                Model = id.Model;
+                PCB = id.Board;
+                Version = id.Firmware;
+                // Drops the first 11 characters of the reply before trimming, so it relies on a
+                // fixed-length prefix ahead of the MAC.
+                MAC_Address = c.RunCommand("getmac\r", "MAC").Substring(11).Trim();
+            } finally {
+                c.DisconnectTcp();
+            }
         }
 
         public override bool IsIRDevice() {

@@ -74,25 +74,28 @@ namespace gc_commons.Devices {
         internal override void Populate() {
             var c = new GCConnect();
             c.ConnectTcp(Address, 4998);
-            Version = c.RunCommandAnyResponse("getversion\r");
-            // Throws KeyNotFoundException when DeviceID is neither 06 nor 12, which can happen
-            // when a dashed version carries another id.
-            Model = defaultModel[DeviceID];
-            byte[] ipAddr = System.Net.IPAddress.Parse(Address).GetAddressBytes();
-            byte[] macAddr = new byte[6];
-            uint macAddrLen = (uint)macAddr.Length;
-            // IPv4 bytes in network order are reinterpreted as an int for SendARP; Parse throws
-            // when Address is a host name rather than an address.
-            if (SendARP(BitConverter.ToInt32(ipAddr, 0), 0, macAddr, ref macAddrLen) != 0)
-                throw new InvalidOperationException("SendARP failed.");
-            string tmpString = "";
-            // Uses the length SendARP writes back, not the buffer size; each byte becomes two hex
-            // digits, e.g. 0A and FF give "0AFF".
-            for (int i = 0; i < macAddrLen; i++) {
-                tmpString += macAddr[i].ToString("x2");
+            try {
+                Version = c.RunCommandAnyResponse("getversion\r");
+                // Throws KeyNotFoundException when DeviceID is neither 06 nor 12, which can happen
+                // when a dashed version carries another id.
+                Model = defaultModel[DeviceID];
+                byte[] ipAddr = System.Net.IPAddress.Parse(Address).GetAddressBytes();
+                byte[] macAddr = new byte[6];
+                uint macAddrLen = (uint)macAddr.Length;
+                // IPv4 bytes in network order are reinterpreted as an int for SendARP; Parse throws
+                // when Address is a host name rather than an address.
+                if (SendARP(BitConverter.ToInt32(ipAddr, 0), 0, macAddr, ref macAddrLen) != 0)
+                    throw new InvalidOperationException("SendARP failed.");
+                string tmpString = "";
+                // Uses the length SendARP writes back, not the buffer size; each byte becomes two hex
+                // digits, e.g. 0A and FF give "0AFF".
+                for (int i = 0; i < macAddrLen; i++) {
+                    tmpString += macAddr[i].ToString("x2");
+                }
+                MAC_Address = tmpString.ToUpperInvariant();
+            } finally {
+                c.DisconnectTcp();
             }
-            MAC_Address = tmpString.ToUpperInvariant();
-            c.DisconnectTcp();
         }
 
         public override bool IsIRDevice() {

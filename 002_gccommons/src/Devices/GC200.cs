@@ -152,9 +152,11 @@ namespace gc_commons.Devices {
             fileGet.Timeout = 1000;
             fileGet.Method = "GET";
             try {
-                HttpWebResponse response = (HttpWebResponse)fileGet.GetResponse();
-                string csvResponse = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                response.Close();
+                string csvResponse;
+                using (HttpWebResponse response = (HttpWebResponse)fileGet.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream())) {
+                    csvResponse = reader.ReadToEnd();
+                }
                 string[] version = csvResponse.Split(',');
                 WebpageVersion = version[0];
             } catch (WebException) {
@@ -213,7 +215,7 @@ namespace gc_commons.Devices {
                 return 0;
             }
             decimal output;
-            if (decimal.TryParse(processVersion[2], out output)) {
+            if (decimal.TryParse(processVersion[2], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out output)) {
                 return output;
             }
             return 0;
@@ -221,9 +223,9 @@ namespace gc_commons.Devices {
 
         public bool WebpagesAreDev() {
             decimal v = DecimalWebpageVersion();
-            // A fractional version such as 1.25 counts as dev; 0 is excluded because it means the
-            // version could not be read.
-            return v != 0 && (v % 1 != 0); //not 0 and is not a round number
+            // A version finer than tenths, such as 1.25, counts as dev; releases such as 1.3 do not.
+            // 0 is excluded because it means the version could not be read.
+            return v != 0 && (v % 0.1M != 0); //not 0 and is not a round number of tenths
         }
 
         public bool WebpagesAreCurrent() {
@@ -252,7 +254,7 @@ namespace gc_commons.Devices {
         }
 
         public bool WebNeedsUpgrade() {
-            // True when the pages are missing, older than CURRENT_WEBPAGE_VERSION, or fractional.
+            // True when the pages are missing, older than CURRENT_WEBPAGE_VERSION, or dev pages.
             return !WebpagesAreCurrent() || WebpagesAreDev();
         }
 

@@ -83,12 +83,15 @@ namespace gc_commons.Devices {
         internal override void Populate() {
             var c = new GCConnect();
             c.ConnectTcp(Address, 4998);
-            Version = c.RunCommandAnyResponse("getversion\r");
-            // Drops a fixed 11-character prefix before the MAC, as Flex does.
-            MAC_Address = c.RunCommand("getmac\r", "MACaddress").Substring(11).Trim();
-            // Throws KeyNotFoundException for a device id not listed in defaultModel.
-            Model = defaultModel[DeviceID];
-            c.DisconnectTcp();
+            try {
+                Version = c.RunCommandAnyResponse("getversion\r");
+                // Drops a fixed 11-character prefix before the MAC, as Flex does.
+                MAC_Address = c.RunCommand("getmac\r", "MACaddress").Substring(11).Trim();
+                // Throws KeyNotFoundException for a device id not listed in defaultModel.
+                Model = defaultModel[DeviceID];
+            } finally {
+                c.DisconnectTcp();
+            }
         }
 
         public override bool IsSerialDevice() {

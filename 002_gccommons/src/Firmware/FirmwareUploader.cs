@@ -72,22 +72,22 @@ namespace gc_commons.Firmware
                 // to the bare file name at the root.
                 if (device is Flex)
                 {
-                    command = "api/host/storage/files/www";
+                    command = "api/host/storage/files/www/";
                     method = "PUT";
                 }
                 else if (device is GC200)
                 {
-                    command = "api/host/storage/files";
+                    command = "api/host/storage/files/";
                     method = "PUT";
                 }
 
                 if (isBytes)
                 {
-                    client.UploadDataAsync(new Uri(String.Format("http://{0}/{1}/{2}", device.Address, command, Filename)), method, ByteContent);
+                    client.UploadDataAsync(new Uri(String.Format("http://{0}/{1}{2}", device.Address, command, Filename)), method, ByteContent);
                 }
                 else
                 {
-                    client.UploadStringAsync(new Uri(String.Format("http://{0}/{1}/{2}", device.Address, command, Filename)), method, StringContent);
+                    client.UploadStringAsync(new Uri(String.Format("http://{0}/{1}{2}", device.Address, command, Filename)), method, StringContent);
                 }
                 
             }
@@ -220,8 +220,7 @@ namespace gc_commons.Firmware
 
         /// <summary>
         /// Sends up to secondsToWait pings, each with a one-second timeout, and returns true on the
-        /// first reply. A value of 1 or less returns false after a single failed ping, even if the
-        /// device answered it.
+        /// first reply. A value of 1 or less sends a single ping.
         /// </summary>
         public Boolean WaitUntilAvailable(int secondsToWait)
         {
@@ -233,7 +232,7 @@ namespace gc_commons.Firmware
             {
                 reply = pinger.Send(Device.Address, 1000);
                 sentAmount++;
-                if (sentAmount >= secondsToWait)
+                if (sentAmount >= secondsToWait && reply.Status != System.Net.NetworkInformation.IPStatus.Success)
                     return false;
             } while (reply.Status != System.Net.NetworkInformation.IPStatus.Success);
             return true;
@@ -475,7 +474,7 @@ namespace gc_commons.Firmware
         /// <summary>
         /// Queues every file in the zip under its bare file name, with folder paths dropped, so two
         /// entries with the same name in different folders are both queued under one name. Content
-        /// is read as text.
+        /// is read as bytes, so gzip pages stay as they are.
         /// </summary>
         public void AddFlexZippedPages(string zipPath)
         {
@@ -493,9 +492,10 @@ namespace gc_commons.Firmware
                     }
                     String entryFileName = Path.GetFileName(zipEntry.Name);
 
-                    StreamReader reader = new StreamReader(zFile.GetInputStream(zipEntry));
+                    MemoryStream content = new MemoryStream();
+                    zFile.GetInputStream(zipEntry).CopyTo(content);
 
-                    queue.Enqueue(new FileUpload(entryFileName, reader.ReadToEnd()));
+                    queue.Enqueue(new FileUpload(entryFileName, content.ToArray()));
                 }
             }
             finally

@@ -56,7 +56,9 @@ namespace gc_commons.HttpModels {
 
 			} catch (WebException e) {
 				if (e.Response == null) return new Response { StatusDescription = e.Message };
-				return new Response((HttpWebResponse)e.Response);
+				using (HttpWebResponse errorResponse = (HttpWebResponse)e.Response) {
+					return new Response(errorResponse);
+				}
 			}
 		}
 	}

@@ -16,6 +16,7 @@ namespace gc_commons.Learners
 
         private GCConnect tcpSerialConn = new GCConnect();
         private bool Learning;
+        private Task reader;
         private int learnerPort = TCP_SERIAL_PORT_1;
 
         public GCTcpCommLearner() : base(){
@@ -59,14 +60,17 @@ namespace gc_commons.Learners
         }
 
         private bool toSerial() {
-            var response = tcpConn.RunCommand("set_SERIAL,1:1,9600,FLOW_NONE,PARITY_NO\r");
-            if (response.Contains("SERIAL,1:1,9600,FLOW_NONE,PARITY_NO")) return false;
+            // The connector that the learner reads: 1:1 on port 4999, 1:2 on port 5000.
+            string connector = learnerPort == TCP_SERIAL_PORT_2 ? "1:2" : "1:1";
+            var response = tcpConn.RunCommand("set_SERIAL," + connector + ",9600,FLOW_NONE,PARITY_NO\r");
+            if (!response.Contains("SERIAL," + connector + ",9600,FLOW_NONE,PARITY_NO")) return false;
 
             return true;
         }
         public override bool Disconnect()
         {
             tcpSerialConn.DisconnectTcp();
+            tcpConn.DisconnectTcp();
             ConnectedTo = null;
 
             return true;
@@ -83,7 +87,10 @@ namespace gc_commons.Learners
             
 
             Learning = true;
-            Task.Factory.StartNew(() =>
+            // A reader still waiting from before StopLearn reads on, so no second one shares the
+            // connection with it.
+            if (reader != null && !reader.IsCompleted) return true;
+            reader = Task.Factory.StartNew(() =>
             {
                 while (Learning)
                 {

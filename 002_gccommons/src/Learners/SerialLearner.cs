@@ -110,11 +110,14 @@ namespace gc_commons.Learners
                     {
                         if ((response.Contains("\r") == true || response.Contains("\n") == true))
                         {
+                            // What follows the last line break is the start of the next code.
+                            string next = response.Substring(response.LastIndexOfAny(delims) + 1);
+                            response = response.Substring(0, response.Length - next.Length);
                             if (response.LastIndexOf("GC-IRL") == 0 || response.LastIndexOf("GC-IRE") == 0)
                             {
                                 CodeLearnCallback(NormalizeCode(response));
                             }
-                            response = "";
+                            response = next;
                         }
                     }
                 }
