@@ -64,6 +64,7 @@ namespace iHelp.Tests
         [Fact]
         public void ADiscoveredUnitIsGreenForASecondAndUngroupedUnitsComeFirst()
         {
+            // With its handle made here, the list's timers hand their work to this thread.
             IntPtr handle = list.Handle;
             Helpers.Call(form, "UpdateWithBeacon", Beacon.MakeBeacon("AMXB<-UUID=NorsaVio_000C1E0000H1><-Make=NorsaVio><-Model=GC200 IR><-Revision=710-4001-03><-Line=A><-Unit_SN=4711><-Config-URL=http://10.77.0.9>"));
             // A unit already listed that sends a discovery beacon shows green. It answers pings and
