@@ -107,7 +107,7 @@ namespace iHelp
 					&& Item.Device.Model.Equals(Program.OEM.FlexIPModel) == false
 					&& Item.Device.Make.Equals(Program.OEM.Make) == false)
 				{
-					Fail("Unit does not match list of approved units, and cannot be upgraded with this utility.");
+					Fail(UploadUtils.FAILMSG_UNRECOGNIZEDUNIT);
 					return;
 				}
 
@@ -120,7 +120,7 @@ namespace iHelp
                 return;
             }
 
-			Fail("Unit does not match list of approved units, and cannot be upgraded with this utility.");
+			Fail(UploadUtils.FAILMSG_UNRECOGNIZEDUNIT);
 		}
 
         public void UpdateITach()
@@ -129,11 +129,11 @@ namespace iHelp
             // A null image means no current firmware is known for this iTach.
             if (ImageToLoad == null)
             {
-				Fail("Unit does not match list of approved units, and cannot be upgraded with this utility.");
+				Fail(UploadUtils.FAILMSG_UNRECOGNIZEDUNIT);
                 return;
             }
 
-			StatusCallback("Uploading firmware...");
+			StatusCallback(UploadUtils.STATUSMSG_UPLOADFIRMWARE);
             // When no upgrade is needed and Force is off, this reports success without uploading
             // firmware or pages.
             if (uploader.Device.NeedsUpgrade() || (Force == true))
@@ -156,8 +156,8 @@ namespace iHelp
 
             switch (status)
 			{
-				case 0:
-					StatusCallback("Waiting for unit to reboot...");
+				case FirmwareUploader.ITACH_SUCCESS:
+					StatusCallback(UploadUtils.STATUSMSG_REBOOT);
 					// The timestamp must be set before a timer is enabled, because the tick
 					// handlers measure their time limits from it.
 					RebootTimeStamp = System.DateTime.Now;
@@ -175,16 +175,16 @@ namespace iHelp
 					}
 					break;
 
-				case 1:
-					Fail("Your unit's settings are locked. Please default your unit before attempting to upgrade again.");
+				case FirmwareUploader.ITACH_LOCKED:
+					Fail(UploadUtils.FAILMSG_LOCKED);
 					break;
 
-				case 2:
-					Fail("Authentication Failed.  Please check your username and password, and try again.");
+				case FirmwareUploader.ITACH_AUTHENTICATION_FAILED:
+					Fail(UploadUtils.FAILMSG_AUTHENTICATIONFAILED);
 					break;
 
-				case 3:
-					Fail(String.Format("An error occurred when attempting the upload:\n{0}", message));
+				case FirmwareUploader.ITACH_UPLOAD_FAILED:
+					Fail(String.Format(UploadUtils.FAILMSG_EXCEPTIONTHROWN, message));
 					break;
 			}
         }
@@ -197,7 +197,7 @@ namespace iHelp
             // reboot and then uploads the current firmware.
             if (uploader.needsIntermediateFirmware())
             {
-				StatusCallback("Uploading firmware...");
+				StatusCallback(UploadUtils.STATUSMSG_UPLOADFIRMWARE);
 				uploader.UploadFlexFirmwareIntermediate(IntermediateDone);
             }
             else
@@ -210,19 +210,19 @@ namespace iHelp
         {
             try
             {
-				StatusCallback("Uploading firmware...");
+				StatusCallback(UploadUtils.STATUSMSG_UPLOADFIRMWARE);
 				uploader.UploadFlexFirmware(UploadUtils.GetCurrentFlexFirmware((Flex)Item.Device), FirmwareUploadDone);
             }
             catch (Exception ex)
             {
-				Fail(String.Format("An error occurred when attempting the upload:\n{0}", ex.Message));
+				Fail(String.Format(UploadUtils.FAILMSG_EXCEPTIONTHROWN, ex.Message));
             }
         }
 
 		
 		public void IntermediateDone(Device source, EventArgs args)
         {
-			StatusCallback("Waiting for unit to reboot...");
+			StatusCallback(UploadUtils.STATUSMSG_REBOOT);
 			RebootTimeStamp = System.DateTime.Now;
 			nextStep = UploadFlexFirmware;
             if (Item is BeaconContainer)
@@ -261,7 +261,7 @@ namespace iHelp
 			if (System.DateTime.Now.Subtract(RebootTimeStamp).TotalSeconds > 180.0)
 			{
 				RebootTimer.Enabled = false;
-				Fail("Upload failed. Confirm your unit is connected and try again.");
+				Fail(UploadUtils.FAILMSG_UPLOADFAILED);
 			}
         }
 
@@ -279,7 +279,7 @@ namespace iHelp
             if (System.DateTime.Now.Subtract(RebootTimeStamp).TotalSeconds > 120.0)
             {
                 RebootIPTimer.Enabled = false;
-                Fail("Upload failed. Confirm your unit is connected and try again.");
+                Fail(UploadUtils.FAILMSG_UPLOADFAILED);
             }
         }
 
@@ -299,12 +299,12 @@ namespace iHelp
 		{
 			try
 			{
-				StatusCallback("Uploading firmware...");
+				StatusCallback(UploadUtils.STATUSMSG_UPLOADFIRMWARE);
 				uploader.UploadGC200Firmware(UploadUtils.GetCurrentGC200Firmware((GC200)Item.Device), FirmwareUploadDone);
 			}
 			catch (Exception ex)
 			{
-				Fail(String.Format("An error occurred when attempting the upload:\n{0}", ex.Message));
+				Fail(String.Format(UploadUtils.FAILMSG_EXCEPTIONTHROWN, ex.Message));
 			}
 		}
 
@@ -318,11 +318,11 @@ namespace iHelp
 			FirmwareDone = true;
 			if (result.Error != null)
 			{
-				Fail(String.Format("An error occurred when attempting the upload:\n{0}", result.Error.Message));
+				Fail(String.Format(UploadUtils.FAILMSG_EXCEPTIONTHROWN, result.Error.Message));
 			}
 			else if (result.Cancelled)
 			{
-				Fail("Upload was cancelled before being completed.");
+				Fail(UploadUtils.FAILMSG_CANCELLED);
 			}
 			else
 			{
@@ -331,7 +331,7 @@ namespace iHelp
 					Succeed();
 					return;
 				}
-				StatusCallback("Waiting for unit to reboot...");
+				StatusCallback(UploadUtils.STATUSMSG_REBOOT);
 				RebootTimeStamp = System.DateTime.Now;
 				nextStep = UploadFlexPages;
 				if (Item is BeaconContainer)
@@ -349,7 +349,7 @@ namespace iHelp
 
 		private void UploadFlexPages()
 		{
-			StatusCallback("Uploading web pages...");
+			StatusCallback(UploadUtils.STATUSMSG_UPLOADWEB);
 			UploadUtils.AddFlexPages(uploader);
 			uploader.StartFlexUpload(FinishWebUpload, 1);
 		}
@@ -377,14 +377,14 @@ namespace iHelp
 			// Units added by IP always get pages. Wrong-brand units never get pages.
 			if (!isWrongBrandGC200(Item.Device) && (Item is IPDeviceContainer || wrongVersion || ((GC200)Item.Device).WebNeedsUpgrade() || Force))
 			{
-				StatusCallback("Uploading web pages...");
+				StatusCallback(UploadUtils.STATUSMSG_UPLOADWEB);
 				UploadUtils.AddGC200Pages(uploader);
 				uploader.StartGC200Upload(FinishGC200WebUpload, 1);
 			}
 			else
 			{
 				PagesSkipped = true;
-				StatusCallback("Web pages are up to date.");
+				StatusCallback(UploadUtils.STATUSMSG_WEBUPTODATE);
 				// The skipped path still goes through the completion handler, so the firmware step
 				// is decided in one place.
 				FinishGC200WebUpload(Item.Device, wasCancelled: false, error: null);
@@ -400,11 +400,11 @@ namespace iHelp
 			PagesDone = true;
 			if (error != null)
 			{
-				Fail(String.Format("An error occurred when attempting the upload:\n{0}", error.Message));
+				Fail(String.Format(UploadUtils.FAILMSG_EXCEPTIONTHROWN, error.Message));
 			}
 			else if (wasCancelled)
 			{
-				Fail("Upload was cancelled before being completed.");
+				Fail(UploadUtils.FAILMSG_CANCELLED);
 			}
 			else if (FirmwareDone)
 			{
@@ -432,11 +432,11 @@ namespace iHelp
 			PagesDone = true;
 			if (error != null)
 			{
-				Fail(String.Format("An error occurred when attempting the upload:\n{0}", error.Message));
+				Fail(String.Format(UploadUtils.FAILMSG_EXCEPTIONTHROWN, error.Message));
 			}
 			else if (wasCancelled)
 			{
-				Fail("Upload was cancelled before being completed.");
+				Fail(UploadUtils.FAILMSG_CANCELLED);
 			}
 			else if (isWrongBrandGC200(Item.Device))
 			{
@@ -453,14 +453,14 @@ namespace iHelp
 
 		private void UploadITachPages()
         {
-			StatusCallback("Uploading web pages...");
+			StatusCallback(UploadUtils.STATUSMSG_UPLOADWEB);
 			byte[] page;
             try
             {
                 page = UploadUtils.GetITachPage(Item.Device);
                 if (page == null)
                 {
-					Fail(String.Format("Unknown firmware version found: {0}", Item.Device.Version));
+					Fail(String.Format(UploadUtils.FAILMSG_UNKNOWNFIRMWARE, Item.Device.Version));
                     return;
                 }
                 else
@@ -472,7 +472,7 @@ namespace iHelp
             }
             catch (Exception ex)
             {
-				Fail(String.Format("An error occurred when attempting the upload:\n{0}", ex.Message));
+				Fail(String.Format(UploadUtils.FAILMSG_EXCEPTIONTHROWN, ex.Message));
                 return;
             }
 			Succeed();
@@ -489,7 +489,7 @@ namespace iHelp
 			// PagesSkipped.
 			if (PagesSkipped && FirmwareSkipped)
 			{
-				DoneCallback(true, "Already up to date.");
+				DoneCallback(true, UploadUtils.STATUSMSG_UPTODATE);
 			}
 			else
 			{
@@ -505,7 +505,7 @@ namespace iHelp
 						//Expected Exception, do nothing.
 					} 
 				}
-				DoneCallback(true, "Update complete.");
+				DoneCallback(true, UploadUtils.STATUSMSG_UPDATEDONE);
 			}
 		}
 	}
