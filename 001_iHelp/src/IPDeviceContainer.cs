@@ -15,7 +15,7 @@ namespace iHelp
         {
             this.device = device;
             // Starts idle with status 0 and no message.
-            Status = 0;
+            Status = STATUS_OKAY;
             Busy = false;
             StatusMessage = "";
         }

@@ -137,7 +137,7 @@ namespace iHelp {
 
 		public static string GetVersionNumberToInstall(Device device) {
 			if (device is Flex) {
-				return ((Flex)device).IsEthernet() ? "710-3000-26" : "710-2000-26";
+				return ((Flex)device).IsEthernet() ? Flex.CURRENT_ETHERNET_VERSION_FULL : Flex.CURRENT_WIFI_VERSION_FULL;
 			}
 
 			if (device is iTach) {

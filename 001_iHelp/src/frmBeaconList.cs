@@ -469,13 +469,13 @@ namespace iHelp
             if (level == 0 || level == 3) {
                 entry.ClearStatus();
             } else if (level == 1) {
-                entry.Status = 1;
+                entry.Status = DeviceContainer.STATUS_WARN;
                 entry.StatusMessage = alert;
             } else if (level == 2) {
-                entry.Status = 2;
+                entry.Status = DeviceContainer.STATUS_ERR;
                 entry.StatusMessage = alert;
             } else if (level == 5) {
-                entry.Status = 5;
+                entry.Status = DeviceContainer.STATUS_UNREACHABLE;
                 entry.StatusMessage = alert;
             }
             // The row is redrawn so colIcon's ImageGetter picks up the new Status.
@@ -523,8 +523,6 @@ namespace iHelp
         public string GetUpgradeMessage(Beacon entry) {
             String returnStr;
 
-            String Mac = entry.Device.MAC_Address;
-
             // If the device can be semi-autmatically updated...
             if (entry.Device.CanUpgrade()) {
                 returnStr = MSG_UPGRADEAVAILABLE;
@@ -541,7 +539,7 @@ namespace iHelp
         /// </summary>
         public string GetUnreachableMessage(Beacon details, String status) {
             // The status text goes on the line after the fixed unreachable text.
-            return String.Format(MSG_UNREACHABLE, status.ToString());
+            return String.Format(MSG_UNREACHABLE, status);
         }
 
         public string GetPgmIncompleteMessage(Beacon details) {
@@ -867,7 +865,7 @@ namespace iHelp
                             // where all values are in tenths of seconds
                             // (i.e. 1 = 100ms, 10 = 1s)
                             // Infinite flash (-1), Flash on for 0.1s, off for 5s, loop 1 time
-                            Response response = ((GC200)entry.Device).SetLEDPattern("-1,1,50,1");
+                            Response response = ((GC200)entry.Device).SetLEDPattern(GC200.BLINK_PATTERN);
                             if (!response.Success) {
                                 Utils.ShowMessage(String.Format(MSG_COMMANDFAILEDWITHERROR, response.Message), MSGTITLE_COMMANDFAILED, true);
                             }
@@ -925,7 +923,6 @@ namespace iHelp
             System.Net.Sockets.NetworkStream stream =
                 (System.Net.Sockets.NetworkStream)ar.AsyncState;
             stream.EndWrite(ar);
-            byte[] buffer = new byte[1024];
         }
 
         private void btnRefresh_Click(object sender, EventArgs e) {
