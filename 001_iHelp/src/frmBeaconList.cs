@@ -74,12 +74,12 @@ namespace iHelp
 		/// <summary>
 		/// Need to remember how many events have been sent
 		/// </summary>
-		public int WebCounter = 0;
+		public int WebEventsSent = 0;
 
 		/// <summary>
 		/// Also need to remeber how many events have been received
 		/// </summary>
-		public int WebCounter2 = 0;
+		public int WebEventsReceived = 0;
 
 		private Point savedScrollPos;
 		/// <summary>
@@ -135,10 +135,10 @@ namespace iHelp
 		/// <summary>
 		/// Execute all of the start up methods
 		/// </summary>
-		private void frmMain_Load(object sender, EventArgs e)
+		private void frmBeaconList_Load(object sender, EventArgs e)
 		{
-			WebCounter = 0;
-			WebCounter2 = 0;
+			WebEventsSent = 0;
+			WebEventsReceived = 0;
 			BeaconLabel.Text = AWAITINGBEACON;
 
 			// Find all network interfaces and bind a socket to them

@@ -316,7 +316,7 @@ namespace iHelp
             Margin = new System.Windows.Forms.Padding(4);
             MinimumSize = new System.Drawing.Size(420, 330);
             Name = "frmBeaconList";
-            Load += frmMain_Load;
+            Load += frmBeaconList_Load;
             GrpDetected.ResumeLayout(false);
             GrpDetected.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)listViewBox).EndInit();
