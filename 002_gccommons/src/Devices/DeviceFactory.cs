@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using gc_commons.Learners;
 namespace gc_commons.Devices
 {
     /// <summary>
@@ -14,7 +15,7 @@ namespace gc_commons.Devices
             Boolean result = false;
             try
             {
-                result = gcCon.ConnectTcp(ipAddress.ToString(), 4998);
+                result = gcCon.ConnectTcp(ipAddress, TcpLearner.TCP_PORT);
             }
             catch (TimeoutException)
             {

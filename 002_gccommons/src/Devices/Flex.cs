@@ -83,7 +83,7 @@ namespace gc_commons.Devices {
             var c = new GCConnect();
             // The TCP session stays open across the HTTP identity read; it is closed even when a
             // step throws.
-            c.ConnectTcp(Address, 4998);
+            c.ConnectTcp(Address, TcpLearner.TCP_PORT);
             try {
                 var id = new HttpModels.Flex.Id().Get<HttpModels.Flex.Id>(Address);
                 Make = id.Make;
@@ -165,7 +165,7 @@ namespace gc_commons.Devices {
 
         public void SetBrand(string make, string model, string host) {
             var c = new GCConnect();
-            c.ConnectTcp(Address, 4998);
+            c.ConnectTcp(Address, TcpLearner.TCP_PORT);
             // Fields are joined with commas unescaped, so a value containing a comma or carriage
             // return changes the command.
             c.RunCommand(string.Format("setbrand,{0},{1},{2}\r", make, model, host), "brand");
@@ -174,14 +174,14 @@ namespace gc_commons.Devices {
 
         public void SetMac(string Mac) {
             var c = new GCConnect();
-            c.ConnectTcp(Address, 4998);
+            c.ConnectTcp(Address, TcpLearner.TCP_PORT);
             c.RunCommand(string.Format("setmac,{0}\r", Mac), "setmac");
             c.DisconnectTcp();
         }
 
         public void SetMac(string Mac, string make, string model, string host) {
             var c = new GCConnect();
-            c.ConnectTcp(Address, 4998);
+            c.ConnectTcp(Address, TcpLearner.TCP_PORT);
             c.RunCommand(string.Format("setmac,{0},{1},{2},{3}\r", Mac, make, model, host), "setmac");
             c.DisconnectTcp();
         }

@@ -73,7 +73,7 @@ namespace gc_commons.Devices {
 
         internal override void Populate() {
             var c = new GCConnect();
-            c.ConnectTcp(Address, 4998);
+            c.ConnectTcp(Address, TcpLearner.TCP_PORT);
             try {
                 Version = c.RunCommandAnyResponse("getversion\r");
                 // Throws KeyNotFoundException when DeviceID is neither 06 nor 12, which can happen
@@ -86,13 +86,13 @@ namespace gc_commons.Devices {
                 // when Address is a host name rather than an address.
                 if (SendARP(BitConverter.ToInt32(ipAddr, 0), 0, macAddr, ref macAddrLen) != 0)
                     throw new InvalidOperationException("SendARP failed.");
-                string tmpString = "";
+                string mac = "";
                 // Uses the length SendARP writes back, not the buffer size; each byte becomes two hex
                 // digits, e.g. 0A and FF give "0AFF".
                 for (int i = 0; i < macAddrLen; i++) {
-                    tmpString += macAddr[i].ToString("x2");
+                    mac += macAddr[i].ToString("x2");
                 }
-                MAC_Address = tmpString.ToUpperInvariant();
+                MAC_Address = mac.ToUpperInvariant();
             } finally {
                 c.DisconnectTcp();
             }

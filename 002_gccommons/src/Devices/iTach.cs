@@ -82,7 +82,7 @@ namespace gc_commons.Devices {
 
         internal override void Populate() {
             var c = new GCConnect();
-            c.ConnectTcp(Address, 4998);
+            c.ConnectTcp(Address, TcpLearner.TCP_PORT);
             try {
                 Version = c.RunCommandAnyResponse("getversion\r");
                 // Drops a fixed 11-character prefix before the MAC, as Flex does.
@@ -158,7 +158,7 @@ namespace gc_commons.Devices {
 
         public void SetBrand(string make, string model, string host) {
             var c = new GCConnect();
-            c.ConnectTcp(Address, 4998);
+            c.ConnectTcp(Address, TcpLearner.TCP_PORT);
             c.RunCommand(string.Format("setbrand,{0},{1},{2}\r", make, model, host), "setbrand");
             c.DisconnectTcp();
         }

@@ -325,11 +325,10 @@ namespace gc_commons.Firmware
 
 
             String URLUsed;
-            int minorVersionInt = Int32.Parse(Device.MinorVersion);
 
             // Firmware from minor version 23 on takes uploads at a different path; the check is on
             // the firmware currently on the unit.
-            if (minorVersionInt < 23)
+            if (firmwarePatchVersion < 23)
             {
                 URLUsed = "api/v1/version";
             }
@@ -624,7 +623,7 @@ namespace gc_commons.Firmware
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 StreamReader sr = new StreamReader(response.GetResponseStream());
-                String responseData = sr.ReadToEnd();
+                sr.ReadToEnd();
                 response.Close();
                 sr.Close();
             }
